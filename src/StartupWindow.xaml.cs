@@ -1,4 +1,3 @@
-using FlashAnzanKyogi.Controls;
 using FlashAnzanKyogi.Views;
 using System;
 using System.Collections.Generic;

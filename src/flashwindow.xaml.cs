@@ -39,6 +39,14 @@ namespace FlashAnzanKyogi
         private static int flashFontSize_input = 450;
         private static bool isInput = false;
 
+        /// <summary>
+        /// 画面（View）を切り替える
+        /// </summary>
+        public void Navigate(Views.BaseView view)
+        {
+            this.content.Content = view;
+        }
+
         public void start()
         {
             GoToLevelDisplayView() ;

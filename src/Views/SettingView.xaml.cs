@@ -1,5 +1,3 @@
-using FlashAnzanKyogi.Controllers;
-using FlashAnzanKyogi.Models;
 using System;
 using System.IO;
 using System.Text;
