@@ -1578,13 +1578,12 @@ namespace FlashAnzanKyogi
                 if (q != null && ((int)setting.AnswerFormat == 0 || Instance.Count == 1))
                 {
                     logs.Add("出題日時：" + now);
-                    if (Instance.kentei_mode > 0)
+                    if (Instance.kentei_mode == 0)
                     {
-                        // In exam mode the header reads the digit label and row count from
-                        // settings. Otherwise it reads kentei_settei by Count, and those rows are
-                        // filled only in exam mode.
-                        logs.Add("桁数：" + setting.DigitLabel.Split(' ')[1]);
-                        logs.Add("口数：" + q.Numbers.Count);
+                        // Practice reads the header from settings. An exam reads kentei_settei by
+                        // Count, and those rows are filled only in exam mode.
+                        logs.Add("桁数：" + DigitTypeToDigits(setting.DigitType)[0]);
+                        logs.Add("口数：" + setting.Number);
                         logs.Add(string.Format("出題時間：{0}秒", setting.TimeString));
                     }
                     else

@@ -145,6 +145,40 @@ namespace FlashAnzanKyogi.Tests
             Assert.Equal(questions, qm.mondaisu);
         }
 
+        private string[] ReadHistory()
+        {
+            return File.ReadAllLines(Path.Combine(documents, "FA", "FA_his2", "ksswrite.txt"));
+        }
+
+        [Fact]
+        public void HistoryRecordsTheQuestionsOwnHeader()
+        {
+            // 起動時の空の履歴：記録は書かない
+            QuestionManager.Instance.ResetCurrentQuestion();
+            Assert.True(QuestionManager.Instance.WriteHistory());
+            Assert.Empty(ReadHistory());
+
+            // 練習（6級：2桁 3口 3秒）
+            var qm = PrepareLevel(6, "6級", QuestionSetting.DigitTypes._2, 3, 3);
+            qm.MakeCurrentQuestion();
+            Assert.True(qm.WriteHistory());
+            var practice = ReadHistory();
+            Assert.StartsWith("出題日時：", practice[0]);
+            Assert.Equal(new[] { "桁数：2", "口数：3", "出題時間：3秒", qm.CurrentQuestion.Answer.ToString() }, practice.Skip(1).Take(4));
+            Assert.Equal(qm.CurrentQuestion.Numbers.Select(n => n.ToString()), practice.Skip(5).Take(20));
+
+            // 検定 1-15 の9問目（3桁 4口 4秒）
+            qm = PrepareExam(1);
+            for (int i = 1; i <= 9; i++)
+            {
+                qm.MakeCurrentQuestion();
+            }
+            Assert.True(qm.WriteHistory());
+            var exam = ReadHistory().Skip(practice.Length).ToArray();
+            Assert.StartsWith("出題日時：", exam[0]);
+            Assert.Equal(new[] { "桁数：3", "口数：4", "出題時間：4秒", qm.CurrentQuestion.Answer.ToString() }, exam.Skip(1).Take(4));
+        }
+
         [Fact]
         public void HistoryReportsFailureWhenItsFolderCannotBeMade()
         {
