@@ -104,14 +104,14 @@ namespace FlashAnzanKyogi
 
         /// <summary>
         /// Does nothing when no answer has been added. Otherwise it drops the last answer and moves
-        /// the cursor back one, which keeps the cursor inside the list only when it was on the last
-        /// answer.
+        /// the cursor back one only when it was on that answer, so the cursor stays inside the list
+        /// (-1 once the list is empty).
         /// </summary>
         public void RemoveLastAnswer()
         {
             if (_current_answer_index == -1) return;
             _answers.RemoveAt(_answers.Count - 1);
-            _current_answer_index--;
+            if (_current_answer_index > _answers.Count - 1) _current_answer_index--;
         }
 
         /// <summary>

@@ -145,6 +145,27 @@ namespace FlashAnzanKyogi.Tests
             Assert.Equal(questions, qm.mondaisu);
         }
 
+        [Fact]
+        public void RemovingTheLastAnswerKeepsTheCursorInsideTheList()
+        {
+            var qm = QuestionManager.Instance;
+            qm.ResetAnswers();
+            qm.AddAnswer(10);
+            qm.AddAnswer(20);
+            qm.AddAnswer(30);
+
+            // カーソルが最初の答えにあるときは、そのまま残る
+            qm.FirstAnswer();
+            qm.RemoveLastAnswer();
+            Assert.Equal(10, qm.CurrentAnswer);
+
+            // カーソルが最後の答えにあるときは、一つ前に戻る
+            qm.LastAnswer();
+            qm.RemoveLastAnswer();
+            Assert.Equal(10, qm.CurrentAnswer);
+            Assert.Equal(new[] { 10 }, qm.Answers);
+        }
+
         private string[] ReadHistory()
         {
             return File.ReadAllLines(Path.Combine(documents, "FA", "FA_his2", "ksswrite.txt"));
