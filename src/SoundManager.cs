@@ -53,8 +53,8 @@ namespace FlashAnzanKyogi
             }
             if (use_xaudio2) {
                 if (xaudio2 != null) {
-                    xaudio2.Dispose();
                     masteringVoice.Dispose();
+                    xaudio2.Dispose();
                 }
             }
         }
@@ -127,6 +127,8 @@ namespace FlashAnzanKyogi
 
             SharpDX.Multimedia.WaveFormat wformat = stream.Format;
             var sourceVoice = new SourceVoice(device, wformat, true);
+            //再生が終わったらボイスを破棄する（コールバックの中では破棄できないので別スレッドで）
+            sourceVoice.BufferEnd += (context) => System.Threading.Tasks.Task.Run(() => sourceVoice.Dispose());
             sourceVoice.SubmitSourceBuffer(buffer, stream.DecodedPacketsInfo);
             sourceVoice.Start();
         }

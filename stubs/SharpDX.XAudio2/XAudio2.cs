@@ -52,11 +52,17 @@ namespace SharpDX.XAudio2
         }
     }
 
-    public class SourceVoice
+    public class SourceVoice : IDisposable
     {
         private XAudio2 device;
         private SharpDX.Multimedia.WaveFormat format;
         private byte[] data;
+        private WaveOutEvent player;
+
+        /// <summary>
+        /// 渡したデータを再生し終えたときに呼ばれる
+        /// </summary>
+        public event Action<IntPtr> BufferEnd;
 
         public SourceVoice(XAudio2 device, SharpDX.Multimedia.WaveFormat sourceFormat, bool enableCallbackEvents)
         {
@@ -79,12 +85,20 @@ namespace SharpDX.XAudio2
             var waveFormat = WaveFormat.CreateCustomFormat((WaveFormatEncoding)format.Encoding, format.SampleRate,
                 format.Channels, format.AverageBytesPerSecond, format.BlockAlign, format.BitsPerSample);
             var source = new RawSourceWaveStream(data, 0, data.Length, waveFormat);
-            var player = new WaveOutEvent();
+            player = new WaveOutEvent();
             player.Init(new VolumeSampleProvider(source.ToSampleProvider()) { Volume = device.Volume });
             player.PlaybackStopped += (sender, e) => {
-                player.Dispose();
+                BufferEnd?.Invoke(IntPtr.Zero);
             };
             player.Play();
+        }
+
+        public void Dispose()
+        {
+            if (player != null) {
+                player.Dispose();
+                player = null;
+            }
         }
     }
 }
