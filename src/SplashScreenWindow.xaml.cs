@@ -32,27 +32,27 @@ namespace FlashAnzanKyogi
             WriteLog("OnContentRendered():Begin");
             WriteBlankHistory();
             this.label_notice.Visibility = Visibility.Hidden;
-            try {
-                var task = new System.Threading.Tasks.Task(async () => { //awaitしないとdelayになっても意味が無い
-                    await System.Threading.Tasks.Task.Delay(3000); //初回起動時はfontの読み込みに時間がかかる為
-                    WriteLog("OnContentRendered() Task Begin");
-                    this.Dispatcher.Invoke(() => { //別スレッドからコントロールにアクセスします。
+            var task = new System.Threading.Tasks.Task(async () => { //awaitしないとdelayになっても意味が無い
+                await System.Threading.Tasks.Task.Delay(3000); //初回起動時はfontの読み込みに時間がかかる為
+                WriteLog("OnContentRendered() Task Begin");
+                this.Dispatcher.Invoke(() => { //別スレッドからコントロールにアクセスします。
+                    try {
                         WriteLog("OnContentRendered(): Dispatcher.Invoke Begin");
                         var w = new StartupWindow();
                         w.Show();
                         WriteLog("OnContentRendered(): Show StartupWindow");
                         Close();
                         WriteLog("OnContentRendered(): Close SplashWindow");
-                    });
-                    WriteLog("OnContentRendered(): Task End");
+                    } catch (Exception err) {
+                        System.Windows.MessageBox.Show("エラーが発生したため終了します。" + "\r\n\r\n【原因】\r\n" + err.Message, "フラッシュ暗算", MessageBoxButton.OK, MessageBoxImage.Hand);
+                        System.Windows.Application.Current.Shutdown();
+                        return;
+                    }
                 });
-                task.Start();
+                WriteLog("OnContentRendered(): Task End");
+            });
+            task.Start();
 
-            } catch (Exception err) {
-                System.Windows.MessageBox.Show("エラーが発生したため終了します。" + "\r\n\r\n【原因】\r\n" + err.Message, "フラッシュ暗算", MessageBoxButton.OK, MessageBoxImage.Hand);
-                System.Windows.Application.Current.Shutdown();
-                return;
-            }
             WriteLog("OnContentRendered():End");
         }
 

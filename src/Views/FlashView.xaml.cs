@@ -319,10 +319,11 @@ namespace FlashAnzanKyogi.Views
                 text = string.Format("{0:#,0}", _num);
             }
 
-            // These are copied before queueing because frame and required_lap change before the
-            // queued UI work runs.
+            // These are copied before queueing because frame, required_lap and
+            // last_expected_elapsed_time change before the queued UI work runs.
             var current_frame = this.frame;
             var last_required_lap = this.required_lap;
+            var last_expected_elapsed_time = this.last_expected_elapsed_time;
             this.Dispatcher.BeginInvoke((Action)(() =>
             {
                 string level = QuestionManager.Instance.Settings.level;
@@ -370,7 +371,7 @@ namespace FlashAnzanKyogi.Views
                 // the previous call requested for this lap.
                 var log = string.Format("[{0:00}]: {1,5} ({2,4}ms / {3,4}ms) ({4,3}ms / {5,3}ms)",
                                         current_frame + 1, text,
-                                        current_elapsed_time, this.last_expected_elapsed_time,
+                                        current_elapsed_time, last_expected_elapsed_time,
                                         lap, last_required_lap);
                 if (!isDummy)
                 {

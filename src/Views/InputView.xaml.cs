@@ -120,7 +120,7 @@ namespace FlashAnzanKyogi.Views {
                         // A single comma goes before the last three digits, e.g. "12345" becomes
                         // "12,345".
                         text = val.Substring(0, val.Length - 3) + "," + val.Substring(val.Length - 3, val.Length - (val.Length - 3));
-                        this.isSetComma = true;                        
+                        this.isSetComma = text != textBox.Text; // 同じ文字列ならTextChangedは起きない
                     } else {
                         text = text.Replace(",", "");
                         this.isSetComma = false;

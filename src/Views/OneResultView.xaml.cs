@@ -91,12 +91,12 @@ namespace FlashAnzanKyogi.Views
 		private void button_next_Click(object sender, RoutedEventArgs e)
 		{
 			StopAutoStart();
-			(sender as Button).IsHitTestVisible = false;
 
 			// The click only navigates once more than 2 seconds have passed since Page_Loaded set
 			// startDt.
 			if ((DateTime.Now - this.startDt).TotalSeconds > 2)
 			{
+				(sender as Button).IsHitTestVisible = false;
 				if (QuestionManager.Instance.isLastQuestion)
 				{
 					GoToEnterAnswerPage();

@@ -218,13 +218,12 @@ namespace FlashAnzanKyogi.Views
             // second click or the timer cannot act on it again.
             StopAutoStart();
             Button button = sender as Button;
-            button.IsHitTestVisible = false;
             var elapsed = DateTime.Now - startDt;
-            // A click within two seconds of the view being created is swallowed, and the button
-            // stays inert afterwards. This keeps a key press left over from answering from
-            // skipping the result.
+            // A click within two seconds of the view being created is swallowed. This keeps a key
+            // press left over from answering from skipping the result.
             if (elapsed.TotalSeconds > 2)
             {
+                button.IsHitTestVisible = false;
                 FlashWindow.Finish();
             }
         }
