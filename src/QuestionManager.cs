@@ -1149,7 +1149,7 @@ namespace FlashAnzanKyogi
                                 azo2 = true;
                                 azo1++;
                                 // A place that fails 50 draws gives up on the whole row. azoo
-                                // counts these failures, and after 30 of them (1192) check3 turns
+                                // counts these failures, and after 30 of them check3 turns
                                 // false and the whole problem is rebuilt from Settei_Reset.
                                 if (azo1 > 50)
                                 {
@@ -1273,8 +1273,8 @@ namespace FlashAnzanKyogi
 
                     } while (!azo);
                     // The running total totyu_kotae moves forward only after a row is accepted.
-                    // The place-by-place split at 1078 must always come from the total of the
-                    // earlier rows only.
+                    // The split into totyu_kotae_bunkai at the start of each draw must always come
+                    // from the total of the earlier rows only.
                     if (check3)
                     {
                         for (int j = 1; j <= ketasu[i]; j++)
@@ -1485,8 +1485,8 @@ namespace FlashAnzanKyogi
                 }
                 if (check3)
                 {
-                    // With kuriagari 2, problems chosen at 540 must contain at least one carry and
-                    // all others must contain none. The check starts from row 2 because row 1
+                    // With kuriagari 2, problems marked in kuriagarimondai must contain at least one
+                    // carry and all others must contain none. The check starts from row 2 because row 1
                     // starts from zero.
                     if (kuriagari == 2 && kuriagarimondai[mondai_bangou] && check3)
                     {

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace FlashAnzanKyogi
 {
     /// <summary>
-    /// FlashWindow.xaml interacción lógica
+    /// FlashWindow.xaml の相互作用ロジック
     /// </summary>
     public partial class FlashWindow : BaseWindow
     {

@@ -1,7 +1,7 @@
 namespace FlashAnzanKyogi.Views
 {
 	/// <summary>
-	/// EnterAnsweView.xaml の相互作用ロジック
+	/// EnterAnswerView.xaml の相互作用ロジック
 	/// </summary>
 	public partial class EnterAnswerView : BaseView
 	{
