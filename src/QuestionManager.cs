@@ -251,9 +251,9 @@ namespace FlashAnzanKyogi
         public bool IsAnswerDisplayFirstTime = true;
 
         public bool isLastQuestion = false;
-        public bool IsSerailQuestionMode = false;
+        public bool IsSerialQuestionMode = false;
         public bool IsDisplayOneAnswerMode = false;
-        public bool IsQuestionAgin = false;
+        public bool IsQuestionAgain = false;
 
         public void SetIsExamine(bool isExm)
         {
@@ -304,7 +304,7 @@ namespace FlashAnzanKyogi
             _Count += 1;
         }
 
-        public void DerementCount()
+        public void DecrementCount()
         {
             _Count -= 1;
         }
@@ -345,7 +345,7 @@ namespace FlashAnzanKyogi
         }
 
         Question _currentQuestion;
-        Question _previusQuestion;
+        Question _previousQuestion;
 
         public Question CurrentQuestion
         {
@@ -354,11 +354,11 @@ namespace FlashAnzanKyogi
             }
         }
 
-        public Question PreviusQuestion
+        public Question PreviousQuestion
         {
             get
             {
-                return _previusQuestion;
+                return _previousQuestion;
             }
         }
 
@@ -377,7 +377,7 @@ namespace FlashAnzanKyogi
         public int kentei_mode = 0;
         public int mondaisu = 0;
         public int[,] kentei_settei = new int[31, 6];
-        public String[] kente_name = new String[31];
+        public String[] kentei_name = new String[31];
 
         public static List<int> DigitTypeToDigits(QuestionSetting.DigitTypes digitType)
         {
@@ -408,7 +408,7 @@ namespace FlashAnzanKyogi
         public void MakeCurrentQuestion()
         {
             IncrementCount();
-            _previusQuestion = _currentQuestion;
+            _previousQuestion = _currentQuestion;
             _currentQuestion = MakeQuestion();
         }
         //**********************************************************問題を作成しているメソッド

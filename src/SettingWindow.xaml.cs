@@ -372,7 +372,7 @@ namespace FlashAnzanKyogi
 
             // In serial mode the count and answers are kept so several runs add up. Otherwise each
             // run starts from zero.
-            if (!QuestionManager.Instance.IsSerailQuestionMode)
+            if (!QuestionManager.Instance.IsSerialQuestionMode)
             {
                 QuestionManager.Instance.ResetCount();
                 QuestionManager.Instance.ResetAnswers();
@@ -443,7 +443,7 @@ namespace FlashAnzanKyogi
             }
             QuestionManager.Instance.Settings = settings;
 
-            if (!QuestionManager.Instance.IsSerailQuestionMode)
+            if (!QuestionManager.Instance.IsSerialQuestionMode)
             {
                 QuestionManager.Instance.ResetCount();
                 QuestionManager.Instance.ResetAnswers();

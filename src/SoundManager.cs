@@ -11,8 +11,8 @@ namespace FlashAnzanKyogi
     {
         private const string COUNTDOWN_SOUND_PATH = "./sounds/Cbc1.wav";
         private const string FLASH_SOUND_PATH = "./sounds/Cbc1.wav";
-        private const string Correct_Answer_SOUND_PATH = "./sounds/correct_answer.wav";
-        private const string INCorrect_Answer_SOUND_PATH = "./sounds/Incorrect_answer.wav";
+        private const string CORRECT_ANSWER_SOUND_PATH = "./sounds/correct_answer.wav";
+        private const string INCORRECT_ANSWER_SOUND_PATH = "./sounds/Incorrect_answer.wav";
 
         public enum SoundType
         {
@@ -86,18 +86,18 @@ namespace FlashAnzanKyogi
         {
             switch (soundType) {
                 case SoundType.Answer:
-                    string[] sound_file_anwser = {
+                    string[] sound_file_answer = {
                         "./sounds/1-1.WAV", "./sounds/2-1.WAV", "./sounds/3-1.WAV", "./sounds/4-1.WAV", "./sounds/5-1.WAV", "./sounds/6-1.WAV"
                     };
                     var rnd = new System.Random();
-                    var index = rnd.Next(sound_file_anwser.Length);
-                    PlaySoundFile(sound_file_anwser[index], true);
+                    var index = rnd.Next(sound_file_answer.Length);
+                    PlaySoundFile(sound_file_answer[index], true);
                     break;
                 case SoundType.correct_answer:
-                    PlaySoundFile(Correct_Answer_SOUND_PATH);
+                    PlaySoundFile(CORRECT_ANSWER_SOUND_PATH);
                     break;
                 case SoundType.Incorrect_answer:
-                    PlaySoundFile(INCorrect_Answer_SOUND_PATH);
+                    PlaySoundFile(INCORRECT_ANSWER_SOUND_PATH);
                     break;
                 default:
                     //音を鳴らす

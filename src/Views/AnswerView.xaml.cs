@@ -17,9 +17,9 @@ namespace FlashAnzanKyogi.Views
         bool isLastQuestion;
         bool isExamine;
         /// <summary>
-        /// 1-based position in the list of answers; result is read at CurAnsewer - 1.
+        /// 1-based position in the list of answers; result is read at CurAnswer - 1.
         /// </summary>
-        int CurAnsewer = 1;
+        int CurAnswer = 1;
         List<string> result;
 
         /// <summary>
@@ -48,8 +48,8 @@ namespace FlashAnzanKyogi.Views
             // a "1問目" title. This needs result to hold at least one entry.
             if (isExamine && FlashWindow.Instance.Getanswer_timing_together() == true)
             {
-                label_title.Content = (CurAnsewer.ToString() + "問目");
-                label_answer.Content = result[CurAnsewer-1];
+                label_title.Content = (CurAnswer.ToString() + "問目");
+                label_answer.Content = result[CurAnswer-1];
             }
             else
             {
@@ -181,7 +181,7 @@ namespace FlashAnzanKyogi.Views
             StopAutoStart();
             ((Button)sender).IsEnabled = false;
             // The flag is raised before GoToLevelDisplayPage is called.
-            QuestionManager.Instance.IsQuestionAgin = true;
+            QuestionManager.Instance.IsQuestionAgain = true;
             GoToLevelDisplayPage();
         }
 
@@ -289,20 +289,20 @@ namespace FlashAnzanKyogi.Views
         /// </summary>
         private void Button_next_Answer_Click(object sender, RoutedEventArgs e)
         {
-            if (QuestionManager.Instance.Count > CurAnsewer)
+            if (QuestionManager.Instance.Count > CurAnswer)
             {
-                CurAnsewer++;
+                CurAnswer++;
                 if (isExamine && FlashWindow.Instance.Getanswer_timing_together() == true)
                 {
-                    label_title.Content = (CurAnsewer.ToString() + "問目");
+                    label_title.Content = (CurAnswer.ToString() + "問目");
                 }
                 else
                 {
                     label_title.Content = "答";
                 }
-                label_answer.Content = result[CurAnsewer - 1];
+                label_answer.Content = result[CurAnswer - 1];
                 button_prev_Answer.Visibility = Visibility.Visible;
-                if(QuestionManager.Instance.Count == CurAnsewer)
+                if(QuestionManager.Instance.Count == CurAnswer)
                 {
                     button_question_setting.Visibility = Visibility.Visible;
                     button_next_Answer.Visibility = Visibility.Hidden;
@@ -317,19 +317,19 @@ namespace FlashAnzanKyogi.Views
         /// </summary>
         private void Button_prev_Answer_Click(object sender, RoutedEventArgs e)
         {
-            if (CurAnsewer > 1)
+            if (CurAnswer > 1)
             {
-                CurAnsewer--;
+                CurAnswer--;
                 if (isExamine && FlashWindow.Instance.Getanswer_timing_together() == true)
                 {
-                    label_title.Content = (CurAnsewer.ToString() + "問目");
+                    label_title.Content = (CurAnswer.ToString() + "問目");
                 }
                 else
                 {
                     label_title.Content = "答";
                 }
-                label_answer.Content = result[CurAnsewer - 1];
-                if (CurAnsewer == 1)
+                label_answer.Content = result[CurAnswer - 1];
+                if (CurAnswer == 1)
                 {
                     button_prev_Answer.Visibility = Visibility.Hidden;
                 }

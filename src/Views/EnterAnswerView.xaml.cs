@@ -22,9 +22,9 @@ namespace FlashAnzanKyogi.Views
             {
 				this.label_comment.Content = "答えを記入してください";
 
-				// IsQuestionAgin skips re-adding the answer and history for a repeated display. It
+				// IsQuestionAgain skips re-adding the answer and history for a repeated display. It
 				// is cleared at the end of this constructor, so it covers this one page only.
-				if(!QuestionManager.Instance.IsQuestionAgin)
+				if(!QuestionManager.Instance.IsQuestionAgain)
                 {
 					QuestionManager.Instance.AddAnswer(QuestionManager.Instance.CurrentQuestion.Answer);
 					QuestionManager.Instance.WriteHistory();
@@ -57,7 +57,7 @@ namespace FlashAnzanKyogi.Views
 					this.button_next.Content = "解答を表示";
 				}
             }
-			QuestionManager.Instance.IsQuestionAgin = false;
+			QuestionManager.Instance.IsQuestionAgain = false;
 		}
 
         private void Page_Loaded(object sender, System.Windows.RoutedEventArgs e) {
@@ -70,7 +70,7 @@ namespace FlashAnzanKyogi.Views
                 && !FlashWindow.Instance.GetIsInput()) {
                 int setTime = FlashWindow.Instance.GetInputTime();
                 this.inputTimer.Interval = new System.TimeSpan(0, 0, setTime);
-                this.inputTimer.Tick += new System.EventHandler(TimeoutImput);
+                this.inputTimer.Tick += new System.EventHandler(TimeoutInput);
                 this.inputTimer.Start();
             }
         }
@@ -111,7 +111,7 @@ namespace FlashAnzanKyogi.Views
         }
 
 
-        public void TimeoutImput(object sender, System.EventArgs e) {
+        public void TimeoutInput(object sender, System.EventArgs e) {
             // A timeout stores the question's own answer string as the result.
             QuestionManager.Instance.AddResult(QuestionManager.Instance.CurrentQuestion.Answer.ToString());
             // A DispatcherTimer keeps ticking until stopped, so stop it before navigating to keep

@@ -66,7 +66,7 @@ namespace FlashAnzanKyogi.Views {
             // The limit is in whole seconds. When it expires, NextQes runs with whatever has been
             // typed.
             this.inputTimer.Interval = new System.TimeSpan(0, 0, setTime);
-            this.inputTimer.Tick += new System.EventHandler(TimeoutImput);
+            this.inputTimer.Tick += new System.EventHandler(TimeoutInput);
             this.inputTimer.Start();
 
         }
@@ -155,7 +155,7 @@ namespace FlashAnzanKyogi.Views {
         }
 
         //自動でNEXT QUESTION
-        public void TimeoutImput(object sender, System.EventArgs e) {
+        public void TimeoutInput(object sender, System.EventArgs e) {
             this.NextQes();
         }
         private void NextQes() {

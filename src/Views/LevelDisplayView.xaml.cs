@@ -54,7 +54,7 @@ namespace FlashAnzanKyogi.Views
 
 		private void onLoaded(object sender, RoutedEventArgs e)
 		{
-			if (QuestionManager.Instance.IsQuestionAgin)
+			if (QuestionManager.Instance.IsQuestionAgain)
 			{
 				this.button_start.Visibility = System.Windows.Visibility.Hidden;
 				this.button_stop.Visibility = System.Windows.Visibility.Hidden;
@@ -87,7 +87,7 @@ namespace FlashAnzanKyogi.Views
 			// && binds tighter than ||, so a repeat always auto-starts. Otherwise auto-start
 			// applies only after question 1 outside serial mode, with the start button hidden and
 			// a 3 s timer moving on.
-			if (!QuestionManager.Instance.IsSerailQuestionMode && QuestionManager.Instance.Count> 1 || QuestionManager.Instance.IsQuestionAgin)
+			if (!QuestionManager.Instance.IsSerialQuestionMode && QuestionManager.Instance.Count> 1 || QuestionManager.Instance.IsQuestionAgain)
 			{
 				this.button_start.Visibility = System.Windows.Visibility.Hidden;
 				timer_auto_start.Interval = new TimeSpan(0, 0, 0, 0, 3000);
