@@ -72,7 +72,7 @@ namespace FlashAnzanKyogi
         private void PreJIT()
         {
             WriteLog("PreJIT():Begin");
-            var flashWindowThread = new System.Threading.Thread(() => {
+            var preJitThread = new System.Threading.Thread(() => {
                 WriteLog("PreJIT(): Thread Begin");
                 var beforeTime = DateTime.Now;
                 var Flags =
@@ -90,7 +90,7 @@ namespace FlashAnzanKyogi
                 }
                 WriteLog("PreJIT(): Thread End");
             }) { Priority = ThreadPriority.Lowest };
-            flashWindowThread.Start();
+            preJitThread.Start();
             WriteLog("PreJIT():End");
         }
 

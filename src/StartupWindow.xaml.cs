@@ -219,14 +219,14 @@ namespace FlashAnzanKyogi
 
             FlashWindow.Instance.Setanswer_timing_together(answer_timing_together);
 
-            var splashwindow = new SettingWindow();
-            splashwindow.Activated += (_sender, _e) => {
+            var settingWindow = new SettingWindow();
+            settingWindow.Activated += (_sender, _e) => {
             };
-            splashwindow.ContentRendered += (_sender, _e) => {
-                App.Current.MainWindow = (Window)splashwindow;
+            settingWindow.ContentRendered += (_sender, _e) => {
+                App.Current.MainWindow = settingWindow;
                 var timer = new DispatcherTimer();
-                var version = 500;
-                timer.Interval = new TimeSpan(0, 0, 0, 0, version);
+                var interval = 500;
+                timer.Interval = new TimeSpan(0, 0, 0, 0, interval);
                 timer.Tick += (_s2, _e2) => {
                     timer.Stop();
                     Close();
@@ -234,7 +234,7 @@ namespace FlashAnzanKyogi
                 timer.Start();
             };
 
-            splashwindow.Show();
+            settingWindow.Show();
 
         }
 

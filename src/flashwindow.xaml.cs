@@ -53,66 +53,66 @@ namespace FlashAnzanKyogi
         }
         public void GoToLevelDisplayView()
         {
-            Views.LevelDisplayView nextFlashView = new Views.LevelDisplayView();
+            Views.LevelDisplayView nextView = new Views.LevelDisplayView();
             // Copied before Navigate so the window behind the view already has the view's
             // background when it appears.
-            this.Background = nextFlashView.Background;
-            this.Navigate(nextFlashView);
+            this.Background = nextView.Background;
+            this.Navigate(nextView);
         }
         public void GoToCountDownView()
         {
-            Views.CountDownView nextFlashView = new Views.CountDownView();
-            this.Background = nextFlashView.Background;
-            this.Navigate(nextFlashView);
+            Views.CountDownView nextView = new Views.CountDownView();
+            this.Background = nextView.Background;
+            this.Navigate(nextView);
         }
         public void GoToFlashView()
         {
-            Views.FlashView nextFlashView = new Views.FlashView();
-            this.Background = nextFlashView.Background;
-            this.Navigate(nextFlashView);
+            Views.FlashView nextView = new Views.FlashView();
+            this.Background = nextView.Background;
+            this.Navigate(nextView);
         }
         public void GoToEnterAnswerView()
         {
-            Views.EnterAnswerView nextFlashView = new Views.EnterAnswerView();
-            this.Background = nextFlashView.Background;
-            this.Navigate(nextFlashView);
+            Views.EnterAnswerView nextView = new Views.EnterAnswerView();
+            this.Background = nextView.Background;
+            this.Navigate(nextView);
         }
         public void GoToAnswerView()
         {
-            Views.AnswerView nextFlashView = new Views.AnswerView();
-            this.Background = nextFlashView.Background;
-            this.Navigate(nextFlashView);
+            Views.AnswerView nextView = new Views.AnswerView();
+            this.Background = nextView.Background;
+            this.Navigate(nextView);
         }
 
         public void GoToSettingView()
         {
-            Views.SettingView nextFlashView = new Views.SettingView();
-            this.Background = nextFlashView.Background;
-            this.Navigate(nextFlashView);
+            Views.SettingView nextView = new Views.SettingView();
+            this.Background = nextView.Background;
+            this.Navigate(nextView);
         }
         public void GoToInputView()
         {
-            Views.InputView nextFlashView = new Views.InputView();
-            this.Background = nextFlashView.Background;
-            this.Navigate(nextFlashView);
+            Views.InputView nextView = new Views.InputView();
+            this.Background = nextView.Background;
+            this.Navigate(nextView);
         }
         public void GoToCheckResultView()
         {
-            Views.CheckResultView nextFlashView = new Views.CheckResultView();
-            this.Background = nextFlashView.Background;
-            this.Navigate(nextFlashView);
+            Views.CheckResultView nextView = new Views.CheckResultView();
+            this.Background = nextView.Background;
+            this.Navigate(nextView);
         }
         public void GoToOneResultView()
         {
-            Views.OneResultView nextFlashView = new Views.OneResultView();
-            this.Background = nextFlashView.Background;
-            this.Navigate(nextFlashView);
+            Views.OneResultView nextView = new Views.OneResultView();
+            this.Background = nextView.Background;
+            this.Navigate(nextView);
         }
          public void GoToResultView()
         {
-            Views.ResultView nextFlashView = new Views.ResultView();
-            this.Background = nextFlashView.Background;
-            this.Navigate(nextFlashView);
+            Views.ResultView nextView = new Views.ResultView();
+            this.Background = nextView.Background;
+            this.Navigate(nextView);
         }
         /// <summary>
         /// Requires a window to have been constructed first, since Instance starts as null.

@@ -221,14 +221,14 @@ namespace FlashAnzanKyogi.Views
             String qes_count = this.Combo_qes_count.Text;
             String pass_count = this.Combo_pass_count.Text;
 
-            FlashWindow ss = FlashWindow.Instance;
-            ss.SetInputTime(int.Parse(input_time));
-            ss.SetQesCount(int.Parse(qes_count));
-            ss.SetPassCount(int.Parse(pass_count));
+            FlashWindow flashWindow = FlashWindow.Instance;
+            flashWindow.SetInputTime(int.Parse(input_time));
+            flashWindow.SetQesCount(int.Parse(qes_count));
+            flashWindow.SetPassCount(int.Parse(pass_count));
             // Font sizes are not validated, so an empty box makes int.Parse throw before anything
             // is saved.
-            ss.SetflashFontSize_view(int.Parse(Combo_FontSize_view_type.Text));
-            ss.SetflashFontSize_input(int.Parse(Combo_FontSize_input_type.Text));
+            flashWindow.SetflashFontSize_view(int.Parse(Combo_FontSize_view_type.Text));
+            flashWindow.SetflashFontSize_input(int.Parse(Combo_FontSize_input_type.Text));
             if (filePath != "")
             {
                 // The keys written here must match the ones the constructor reads, one "key:value"
