@@ -1575,7 +1575,7 @@ namespace FlashAnzanKyogi
                 var now = DateTime.Now.ToString();
 
                 // 新しい行動のはじめだけに表示
-                if (q != null && ((int)setting.AnswerFormat == 0 || Instance.Count == 1))
+                if (q != null && (setting.AnswerFormat == QuestionSetting.AnswerFormats.None || Instance.Count == 1))
                 {
                     logs.Add("出題日時：" + now);
                     if (Instance.kentei_mode == 0)

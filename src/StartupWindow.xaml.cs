@@ -53,10 +53,7 @@ namespace FlashAnzanKyogi
                 WriteBlankHistory();
             }
             InitializeComponent();
-            string msg = "";
-
-            msg = System.Environment.OSVersion.ToString();
-            label_debug_info.Content = msg;
+            label_debug_info.Content = System.Environment.OSVersion.ToString();
             try {
                 SoundManager.Initialize(); // 音频初始化。 要是少了 xaudio2_3.dll 的话，会是 1 系统找不到指定的模块
             }
@@ -161,8 +158,6 @@ namespace FlashAnzanKyogi
                 new FlashWindow();
             }
             FlashWindow.Instance.SetIsInput(isInput);
-
-            FileInfo fInfo = new FileInfo(Assembly.GetEntryAssembly().Location);
 
             // アプリケーション名
             string receiptpath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\フラッシュ暗算ソフト";

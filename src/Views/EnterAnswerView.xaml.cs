@@ -66,7 +66,7 @@ namespace FlashAnzanKyogi.Views
             // The page then moves on without a click. The interval is in whole seconds, e.g. 10
             // gives 10 s.
             if (FlashWindow.Instance.Getanswer_timing_together()
-                & QuestionManager.Instance.kentei_mode > 0
+                && QuestionManager.Instance.kentei_mode > 0
                 && !FlashWindow.Instance.GetIsInput()) {
                 int setTime = FlashWindow.Instance.GetInputTime();
                 this.inputTimer.Interval = new System.TimeSpan(0, 0, setTime);

@@ -112,8 +112,6 @@ namespace FlashAnzanKyogi.Views
                 System.Windows.TextAlignment.Center : System.Windows.TextAlignment.Right;
 
             this.Loaded += new RoutedEventHandler(this.LoadCompleted);
-            foreach (var value in QuestionManager.Instance.CurrentQuestion.Numbers) {
-            }
 
 
             // Bead pictures are loaded as absolute file URIs relative to the entry executable's
@@ -126,9 +124,8 @@ namespace FlashAnzanKyogi.Views
         {
             // The flash starts 750 ms after load. The tick handler stops its own timer, so
             // StartFlash runs once.
-            int waitTime = 750;
             var startTimer = new System.Windows.Threading.DispatcherTimer(System.Windows.Threading.DispatcherPriority.Send);
-            startTimer.Interval = new System.TimeSpan(0, 0, 0, 0, waitTime);
+            startTimer.Interval = new System.TimeSpan(0, 0, 0, 0, START_DELAY_TIME);
             startTimer.Tick += new System.EventHandler(
                 (_sender, _e) =>
                 {
@@ -236,7 +233,7 @@ namespace FlashAnzanKyogi.Views
             this.expected_elapsed_time = 0;
             this.last_expected_elapsed_time = 0;
             this.required_lap = 0;
-            var time = Convert.ToDouble((double)(decimal)QuestionManager.Instance.Settings.Time);
+            var time = Convert.ToDouble(QuestionManager.Instance.Settings.Time);
             // Even spacing of the total time over all frames, e.g. 4 s over 9 frames is about
             // 444.4 ms per frame.
             this.base_interval = time * 1000.0 / this.totalFrame;
@@ -281,7 +278,7 @@ namespace FlashAnzanKyogi.Views
                 // regular formula instead.
                 if (this.frame == (this.totalFrame - 1) && "20級" != QuestionManager.Instance.Settings.level)
                 {
-                    this.expected_elapsed_time = (int)((decimal)1000 * QuestionManager.Instance.Settings.Time);
+                    this.expected_elapsed_time = (int)(1000 * QuestionManager.Instance.Settings.Time);
                 }
                 else
                 {
@@ -299,7 +296,7 @@ namespace FlashAnzanKyogi.Views
                 // Each one-shot timer schedules only the next frame. No timer is set once frame
                 // reaches totalFrame, which ends the chain.
                 TimerID = timeSetEvent(
-                    (uint)Math.Max(1, ((int)_required_lap - 5)),        /* delay in ms */
+                    (uint)Math.Max(1, (_required_lap - 5)),        /* delay in ms */
                     1,                                                  /* delay resolution (set to 1 ms) */
                     teh,                                               /* your timer proc callback */
                     isDummy ? 1u : 0u,                                            /* user callback context */
@@ -418,9 +415,8 @@ namespace FlashAnzanKyogi.Views
 
         private void StartEndTimer()
         {
-            int waitTime = 750;
             var endTimer = new System.Windows.Threading.DispatcherTimer(System.Windows.Threading.DispatcherPriority.Send);
-            endTimer.Interval = new System.TimeSpan(0, 0, 0, 0, waitTime);
+            endTimer.Interval = new System.TimeSpan(0, 0, 0, 0, END_DELAY_TIME);
             endTimer.Tick += new System.EventHandler(
                 (_sender, _e) =>
                 {

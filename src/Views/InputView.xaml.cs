@@ -279,7 +279,7 @@ namespace FlashAnzanKyogi.Views {
             setting.level = lvl;
             setting.DigitType = digit;
             setting.Number = num;
-            setting.Time = (decimal)tm;
+            setting.Time = tm;
             setting.NumberOfQuestions = cnt;
 
             // The current settings are replaced as a whole, so fields that are not set here keep

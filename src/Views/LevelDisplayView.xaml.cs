@@ -76,7 +76,7 @@ namespace FlashAnzanKyogi.Views
 
 				QuestionManager.Instance.Settings.DigitType = ChgStrToDigit(QuestionManager.Instance.kentei_settei[QuestionManager.Instance.Count, 2].ToString());
 				QuestionManager.Instance.Settings.Number = QuestionManager.Instance.kentei_settei[QuestionManager.Instance.Count, 3];
-				QuestionManager.Instance.Settings.Time = (decimal)QuestionManager.Instance.kentei_settei[QuestionManager.Instance.Count, 4];
+				QuestionManager.Instance.Settings.Time = QuestionManager.Instance.kentei_settei[QuestionManager.Instance.Count, 4];
 				QuestionManager.Instance.Settings.level = "検定";
 			}
 			if (FlashWindow.Instance.GetIsInput() || QuestionManager.Instance.GetIsExamine() || QuestionManager.Instance.kentei_mode > 0)

@@ -25,7 +25,6 @@ namespace FlashAnzanKyogi.Views
             int initAnswerInput = 0;
             int initFontSize_input = 0;
             int initFontSize_view = 0;
-            FileInfo fi = new FileInfo(System.Reflection.Assembly.GetEntryAssembly().Location);
             // Settings are stored under the user's Documents folder, and the folder is created on
             // first use so that the later save does not fail.
             string dirPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\フラッシュ暗算ソフト";
