@@ -555,32 +555,32 @@ namespace FlashAnzanKyogi
             }
             // Levels 5 and 6 pick which of problems 1 to 15 must contain a carry: 2 to 4 problems
             // at Level 6, 4 to 6 at Level 5. Random.Next excludes its upper bound.
-            int sime = 0;
+            int pick = 0;
 
             if (Level == 6)
             {
-                sime = new Random().Next(2, 5);
+                pick = new Random().Next(2, 5);
             }
             else if (Level == 5)
             {
-                sime = new Random().Next(4, 7);
+                pick = new Random().Next(4, 7);
             }
 
-            int sime_kazu = sime;
-            for (int i = 1; i <= sime_kazu; i++)
+            int pick_kazu = pick;
+            for (int i = 1; i <= pick_kazu; i++)
             {
                 Random rnd = new Random();
                 do
                 {
-                    sime = rnd.Next(1, 16);
-                } while (kuriagarimondai[sime] == true);
+                    pick = rnd.Next(1, 16);
+                } while (kuriagarimondai[pick] == true);
 
-                kuriagarimondai[sime] = true;
+                kuriagarimondai[pick] = true;
 
             }
 
             //46,47,48番を含む問題の指定
-            sime = 0;
+            pick = 0;
             for (int i = 1; i < 16; i++)//初期化
             {
                 bunrui46_7_10[i] = false;
@@ -594,32 +594,32 @@ namespace FlashAnzanKyogi
                     Random rnd = new Random();
                     do
                     {
-                        sime = rnd.Next(1, 16);
-                    } while (bunrui46_7_10[sime] == true);
-                    bunrui46_7_10[sime] = true;
+                        pick = rnd.Next(1, 16);
+                    } while (bunrui46_7_10[pick] == true);
+                    bunrui46_7_10[pick] = true;
                 }
             }
             else if (Level == 9)
             {
-                int ime = 1;
-                while (ime < 4)
+                int pick_no = 1;
+                while (pick_no < 4)
                 {
-                    sime = new Random().Next(1, 16);
-                    if (bunrui46_7_10[sime]) continue;
-                    bunrui46_7_10[sime] = true;
-                    ime++;
+                    pick = new Random().Next(1, 16);
+                    if (bunrui46_7_10[pick]) continue;
+                    bunrui46_7_10[pick] = true;
+                    pick_no++;
                 }
 
             }
             else if (Level == 10)
             {
-                int ime = 1;
-                while (ime < 3)
+                int pick_no = 1;
+                while (pick_no < 3)
                 {
-                    sime = new Random().Next(1, 16);
-                    if (bunrui46_7_10[sime]) continue;
-                    bunrui46_7_10[sime] = true;
-                    ime++;
+                    pick = new Random().Next(1, 16);
+                    if (bunrui46_7_10[pick]) continue;
+                    bunrui46_7_10[pick] = true;
+                    pick_no++;
                 }
             }
 
@@ -637,13 +637,13 @@ namespace FlashAnzanKyogi
                     Level = kentei_settei[mondai_bangou, 1];
                 }
 
-                bool azooo = true;
+                bool is_new = true;
 
                 // A problem is regenerated until it differs from every problem stored so far and
                 // its first number differs from the previous problem's first number.
                 do
                 {
-                    azooo = true;
+                    is_new = true;
                     Settei_Reset();//Level変更を受けて変数を作り直すメソッド
                     Not_Limit();//数字の作成メソッド
 
@@ -662,31 +662,31 @@ namespace FlashAnzanKyogi
                     }
 
                     //　また同じmondaiがあるか調べる
-                    int azo = 0;
+                    int same_count = 0;
                     // Only rows 1 to 20 are compared, so two problems that differ only after row
                     // 20 count as duplicates.
                     for (int i = 1; i <= 30; i++)
                     {
-                        bool yaa = false;
+                        bool differs = false;
                         for (int j = 1; j <= 20; j++)
                         {
                             if (kako_mondai[i, j] != mondai[j])
                             {
-                                yaa = true;
+                                differs = true;
                                 break;
                             }
                         }
-                        if (!yaa) azo++;
+                        if (!differs) same_count++;
                     }
-                    if (azo > 0) azooo = false;
+                    if (same_count > 0) is_new = false;
                     // A single-row problem would often clash with stored single numbers and could
                     // retry forever, so the duplicate check is skipped for it.
-                    if (kutisu == 1) azooo = true;//口数1のためにおきた不具合を回避
+                    if (kutisu == 1) is_new = true;//口数1のためにおきた不具合を回避
 
                     //直前の問題と同じならやり直し
-                    if (mondai[1] == kako_mondai[mondaisu, 1]) azooo = false;
+                    if (mondai[1] == kako_mondai[mondaisu, 1]) is_new = false;
 
-                } while (!azooo);
+                } while (!is_new);
 
                 //過去の出題を一つずらす。mondaiを新作問題に上書き
                 for (int i = 1; i <= mondaisu - 1; i++)
@@ -1096,16 +1096,16 @@ namespace FlashAnzanKyogi
                 //問題文生成
                 check3 = true;
 
-                int azoo = 0;
+                int row_failures = 0;
                 int sakasa = 0;
                 System.Random rnd = new Random();
                 for (int i = 1; i <= kutisu; i++)//一つの問題を、kutisu分ループして、十種類の分類を作る。
                 {
                     genzan[i] = false;
-                    bool azo = true;
+                    bool row_ok = true;
                     do
                     {
-                        azo = true;
+                        row_ok = true;
                         if (!Calculation_Type)
                         {//数字変える（sa）
                             if (i != 1)
@@ -1142,20 +1142,20 @@ namespace FlashAnzanKyogi
                         // those higher places before testing the current one.
                         for (int j = ketasu[i]; j >= 1; j--)//一つの口に対して、大きい桁から小さい桁にむかって作りながらチェックしていく。
                         {
-                            int azo1 = 0;
-                            bool azo2 = true;
+                            int draw_count = 0;
+                            bool digit_ok = true;
                             do
                             {
-                                azo2 = true;
-                                azo1++;
-                                // A place that fails 50 draws gives up on the whole row. azoo
-                                // counts these failures, and after 30 of them check3 turns
-                                // false and the whole problem is rebuilt from Settei_Reset.
-                                if (azo1 > 50)
+                                digit_ok = true;
+                                draw_count++;
+                                // A place that fails 50 draws gives up on the whole row.
+                                // row_failures counts these failures, and after 30 of them check3
+                                // turns false and the whole problem is rebuilt from Settei_Reset.
+                                if (draw_count > 50)
                                 {
-                                    azo2 = false;
-                                    azo = false;
-                                    azoo++;
+                                    digit_ok = false;
+                                    row_ok = false;
+                                    row_failures++;
                                     break;
                                 }
 
@@ -1201,19 +1201,19 @@ namespace FlashAnzanKyogi
                                 /*計算分類チェック*/
                                 if (!genzan[i])
                                 {//加算のとき
-                                    azo2 = hantei(i, j, sakasa);
+                                    digit_ok = hantei(i, j, sakasa);
                                 }
                                 else if (genzan[i])
                                 {//減算のとき
-                                    azo2 = mainasuhantei(i, j, sakasa);
+                                    digit_ok = mainasuhantei(i, j, sakasa);
                                 }
 
                                 /*繰り上がりチェック*/
-                                if (azo2 && kuriagari == 0)
+                                if (digit_ok && kuriagari == 0)
                                 {
                                     if (kuriagari_check(i, j, sakasa))
                                     {
-                                        azo2 = false;
+                                        digit_ok = false;
                                     }
                                 }
 
@@ -1226,52 +1226,52 @@ namespace FlashAnzanKyogi
                                 if (i > 1)
                                 {                   //１つ上と下の口が同じだったらやり直し
 
-                                    if (sakusei_suuzi[i - 1, j] == sakasa) azo2 = false;
+                                    if (sakusei_suuzi[i - 1, j] == sakasa) digit_ok = false;
                                 }
                                 if (j != ketasu[i])
                                 {                      //一つ右隣と同じだったらやり直し
-                                    if (sakusei_suuzi[i, j + 1] == sakasa) azo2 = false;
+                                    if (sakusei_suuzi[i, j + 1] == sakasa) digit_ok = false;
 
                                 }
                                 if (j == 1)
                                 {                         //右端と左が同じだったらやり直し
-                                    if (sakusei_suuzi[i, ketasu[i]] == sakasa) azo2 = false;
+                                    if (sakusei_suuzi[i, ketasu[i]] == sakasa) digit_ok = false;
 
                                 }
-                                if (azo2)
+                                if (digit_ok)
                                 {
                                     suuzi[sakasa] = false;
                                 }
 
-                            } while (!azo2);
+                            } while (!digit_ok);
                             sakusei_suuzi[i, j] = sakasa;
                             suuzi[sakasa] = false;
                         }
-                        int azoo_goukei = totyu_kotae;
+                        int next_totyu_kotae = totyu_kotae;
                         for (int j = 1; j <= ketasu[i]; j++)
                         {
                             if (!genzan[i])
                             {
-                                azoo_goukei += sakusei_suuzi[i, j] * (int)Math.Pow(10, (j - 1));
+                                next_totyu_kotae += sakusei_suuzi[i, j] * (int)Math.Pow(10, (j - 1));
                             }
                             else if (genzan[i])
                             {
-                                azoo_goukei -= sakusei_suuzi[i, j] * (int)Math.Pow(10, (j - 1));
+                                next_totyu_kotae -= sakusei_suuzi[i, j] * (int)Math.Pow(10, (j - 1));
                             }
                         }
                         // A subtraction that would take the running total below zero rejects the
                         // whole row and redraws it, sign included. Each row therefore leaves a
                         // non-negative running total.
-                        if (azoo_goukei < 0) azo = false;
+                        if (next_totyu_kotae < 0) row_ok = false;
 
-                        if (azoo >= 30)
+                        if (row_failures >= 30)
                         {
                             check3 = false;
                             break;
                         }
 
 
-                    } while (!azo);
+                    } while (!row_ok);
                     // The running total totyu_kotae moves forward only after a row is accepted.
                     // The split into totyu_kotae_bunkai at the start of each draw must always come
                     // from the total of the earlier rows only.
