@@ -160,13 +160,13 @@ namespace FlashAnzanKyogi
             FlashWindow.Instance.SetIsInput(isInput);
 
             // アプリケーション名
-            string receiptpath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\フラッシュ暗算ソフト";
-            if (!Directory.Exists(receiptpath))
+            string dirPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\フラッシュ暗算ソフト";
+            if (!Directory.Exists(dirPath))
             {
-                Directory.CreateDirectory(receiptpath);
+                Directory.CreateDirectory(dirPath);
             }
             {
-                string settingpath = receiptpath + "\\setting.ini";
+                string settingpath = dirPath + "\\setting.ini";
                 // 設定ファイルを開く
                 if (File.Exists(settingpath)) {
                     StreamReader rs = new StreamReader(settingpath);
